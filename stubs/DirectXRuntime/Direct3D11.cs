@@ -237,23 +237,27 @@ namespace SharpDX.Direct3D11
         }
     }
 
-    public class RenderTargetView : ComObject
+    public abstract class ResourceView : ComObject
     {
         internal Resource Resource;
 
-        public RenderTargetView(Device device, Resource resource)
+        protected ResourceView(Resource resource)
         {
             Resource = resource;
         }
     }
 
-    public class ShaderResourceView : ComObject
+    public class RenderTargetView : ResourceView
     {
-        internal Resource Resource;
-
-        public ShaderResourceView(Device device, Resource resource)
+        public RenderTargetView(Device device, Resource resource) : base(resource)
         {
-            Resource = resource;
+        }
+    }
+
+    public class ShaderResourceView : ResourceView
+    {
+        public ShaderResourceView(Device device, Resource resource) : base(resource)
+        {
         }
     }
 
