@@ -14,7 +14,7 @@ namespace CommonDX
         /// </summary>
         public static SharpDX.WIC.BitmapSource LoadBitmap(SharpDX.WIC.ImagingFactory factory, string filename)
         {
-            var decoder = new BitmapDecoder(
+            using var decoder = new BitmapDecoder(
                 factory,
                 filename,
                 DecodeOptions.CacheOnDemand
@@ -23,8 +23,10 @@ namespace CommonDX
 
             var formatConverter = new FormatConverter(factory);
 
+            // The converter keeps its own reference to the frame, so both can be released here
+            using var frame = decoder.GetFrame(0);
             formatConverter.Initialize(
-                decoder.GetFrame(0),
+                frame,
                 SharpDX.WIC.PixelFormat.Format32bppPRGBA,
                 BitmapDitherType.None,
                 null,

@@ -476,10 +476,12 @@ float4 pixel( PS_IN input ) : SV_Target
             }
             else if (device.QueryInterfaceOrNull<Device3>() is Device3 d3)
             {
+                device.Dispose();
                 device = d3;
             }
             else if (device.QueryInterfaceOrNull<Device2>() is Device2 d2)
             {
+                device.Dispose();
                 device = d2;
             }
             else if (device.QueryInterfaceOrNull<Device1>() is Device1 d1)
@@ -620,6 +622,8 @@ float4 pixel( PS_IN input ) : SV_Target
             }
             if (swapChain != null)
             {
+                // DXGI forbids releasing a swap chain that is still full screen
+                swapChain.SetFullscreenState(false, null);
                 swapChain.Dispose();
                 swapChain = null;
             }

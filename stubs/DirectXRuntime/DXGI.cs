@@ -138,6 +138,8 @@ namespace SharpDX.DXGI
     public class Adapter3 : Adapter2 { }
     public class Adapter4 : Adapter3 { }
 
+    public class Output : RuntimeObject { }
+
     public class Factory : RuntimeObject { }
     public class Factory1 : Factory { }
     public class Factory2 : Factory1 { }
@@ -156,6 +158,8 @@ namespace SharpDX.DXGI
             internal bool Windowed;
             internal SwapChainFlags Flags;
             internal DeviceContext Context;
+            // The views of the swap chain not yet disposed
+            internal int References;
         }
 
         internal Chain State => (Chain)Core;
@@ -183,8 +187,39 @@ namespace SharpDX.DXGI
                 Windowed = windowed,
                 Flags = flags,
                 Context = device.ImmediateContext,
+                References = 1,
             };
             Interfaces = new[] { typeof(SwapChain4) };
+        }
+
+        public override T QueryInterfaceOrNull<T>()
+        {
+            var view = base.QueryInterfaceOrNull<T>();
+            if (view != null)
+            {
+                State.References++;
+            }
+            return view;
+        }
+
+        /// <summary>
+        /// Like DXGI, refuses to release a swap chain's last reference while it is full screen.
+        /// </summary>
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing && --State.References == 0 && !State.Windowed)
+            {
+                throw new InvalidOperationException("A full-screen swap chain was released; switch it to windowed first.");
+            }
+            base.Dispose(disposing);
+        }
+
+        /// <summary>
+        /// The target output is left to the runtime; this one has no outputs.
+        /// </summary>
+        public void SetFullscreenState(bool isFullscreen, Output targetRef)
+        {
+            State.Windowed = !isFullscreen;
         }
 
         /// <summary>

@@ -75,10 +75,12 @@ namespace DirectX.Tests
             Assert.All(HeldObjects(), held => Assert.False(held.IsDisposed));
         }
 
-        [Fact]
-        public void OnlyEscapeClosesTheFormAndReleasesItsObjects()
+        [Theory]
+        [InlineData("Windowed")]
+        [InlineData("Fullscreen")]
+        public void OnlyEscapeClosesTheFormAndReleasesItsObjects(string button)
         {
-            Press("Windowed");
+            Press(button);
             var held = HeldObjects();
             var onKeyDown = typeof(Control).GetMethod("OnKeyDown", BindingFlags.NonPublic | BindingFlags.Instance);
 
