@@ -226,8 +226,8 @@ float4 pixel( PS_IN input ) : SV_Target
             #endregion
 
             //Load image
-            using (var factory2 = new SharpDX.WIC.ImagingFactory())
-            using (var source = TextureLoader.LoadBitmap(factory2, "Dither.png"))
+            using (var imagingFactory = new SharpDX.WIC.ImagingFactory())
+            using (var source = TextureLoader.LoadBitmap(imagingFactory, "Dither.png"))
             {
                 // Dither.png is a relative path, resolved against the current working directory.
                 texture = TextureLoader.CreateTexture2DFromBitmap(device, source);
