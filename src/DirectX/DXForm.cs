@@ -236,16 +236,16 @@ float4 pixel( PS_IN input ) : SV_Target
 
             // Three vertices drawn as a triangle strip form one triangle that covers the whole
             // viewport.
-            VertexDX11[] selftest = rotTex ? rotVertices : vertices;
+            VertexDX11[] selectedVertices = rotTex ? rotVertices : vertices;
 
             //Create vertex buffer
-            using (var stream = DataStream.Create<VertexDX11>(selftest, false, false, 0, true))
+            using (var stream = DataStream.Create<VertexDX11>(selectedVertices, false, false, 0, true))
             {
                 //Create buffer descriptor
                 var desc = new BufferDescription
                 {
                     BindFlags = BindFlags.VertexBuffer,
-                    SizeInBytes = selftest.Length * Marshal.SizeOf(typeof(VertexDX11)),
+                    SizeInBytes = selectedVertices.Length * Marshal.SizeOf(typeof(VertexDX11)),
                 };
 
                 //Create vertex buffer
@@ -310,7 +310,7 @@ float4 pixel( PS_IN input ) : SV_Target
             #endregion
 
             //Draw to application
-            device.ImmediateContext.Draw(selftest.Length, 0);
+            device.ImmediateContext.Draw(selectedVertices.Length, 0);
 
             //Present Image
             swapChain.Present(0, PresentFlags.None);
