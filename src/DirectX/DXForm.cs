@@ -323,9 +323,9 @@ float4 pixel( PS_IN input ) : SV_Target
         void CreateSwapChain(bool fullscreen, bool rotate)
         {
             //Create swap chain description
-            SharpDX.DXGI.Format format = 0;
+            SharpDX.DXGI.Format format = Format.Unknown;
             // Takes the first of BGRA and RGBA that the device can display. If neither reports
-            // Display support, format stays 0.
+            // Display support, format stays Unknown.
             foreach (SharpDX.DXGI.Format f in new SharpDX.DXGI.Format[] { Format.B8G8R8A8_UNorm, Format.R8G8B8A8_UNorm })
             {
                 if (device.CheckFormatSupport(f).HasFlag(FormatSupport.Display))
