@@ -102,12 +102,11 @@ namespace DirectX
             {
                 // The semantics must match the vertex shader input. The position goes in as a full
                 // float4 and passes through unchanged as clip-space coordinates.
-                InputElement[] layoutDef = new InputElement[]
+                return new InputElement[]
                 {
                 new InputElement("SV_POSITION", 0, Format.R32G32B32A32_Float, 0, 0),
                 new InputElement("TEXCOORD", 0, Format.R32G32_Float, 16, 0),
                 };
-                return layoutDef;
             }
         }
         #endregion
