@@ -33,8 +33,8 @@ namespace DirectX
             noprerotButton = new System.Windows.Forms.Button();
             displayLabel = new System.Windows.Forms.Label();
             resolutionLabel = new System.Windows.Forms.Label();
-            button1 = new System.Windows.Forms.Button();
-            button2 = new System.Windows.Forms.Button();
+            noprerotRotTexButton = new System.Windows.Forms.Button();
+            fullscreenRotTexButton = new System.Windows.Forms.Button();
             SuspendLayout();
             // 
             // windowedButton
@@ -84,33 +84,33 @@ namespace DirectX
             resolutionLabel.Size = new System.Drawing.Size(0, 20);
             resolutionLabel.TabIndex = 4;
             // 
-            // button1
+            // noprerotRotTexButton
             // 
-            button1.Location = new System.Drawing.Point(439, 352);
-            button1.Name = "button1";
-            button1.Size = new System.Drawing.Size(168, 70);
-            button1.TabIndex = 6;
-            button1.Text = "Fullscreen (non-prerotated, rotate texture)";
-            button1.UseVisualStyleBackColor = true;
-            button1.Click += button1_Click;
+            noprerotRotTexButton.Location = new System.Drawing.Point(439, 352);
+            noprerotRotTexButton.Name = "noprerotRotTexButton";
+            noprerotRotTexButton.Size = new System.Drawing.Size(168, 70);
+            noprerotRotTexButton.TabIndex = 6;
+            noprerotRotTexButton.Text = "Fullscreen (non-prerotated, rotate texture)";
+            noprerotRotTexButton.UseVisualStyleBackColor = true;
+            noprerotRotTexButton.Click += noprerotRotTexButton_Click;
             // 
-            // button2
+            // fullscreenRotTexButton
             // 
-            button2.Location = new System.Drawing.Point(439, 258);
-            button2.Name = "button2";
-            button2.Size = new System.Drawing.Size(168, 70);
-            button2.TabIndex = 5;
-            button2.Text = "Fullscreen (rotate texture)";
-            button2.UseVisualStyleBackColor = true;
-            button2.Click += button2_Click;
+            fullscreenRotTexButton.Location = new System.Drawing.Point(439, 258);
+            fullscreenRotTexButton.Name = "fullscreenRotTexButton";
+            fullscreenRotTexButton.Size = new System.Drawing.Size(168, 70);
+            fullscreenRotTexButton.TabIndex = 5;
+            fullscreenRotTexButton.Text = "Fullscreen (rotate texture)";
+            fullscreenRotTexButton.UseVisualStyleBackColor = true;
+            fullscreenRotTexButton.Click += fullscreenRotTexButton_Click;
             // 
             // DXForm
             // 
             AutoScaleDimensions = new System.Drawing.SizeF(8F, 20F);
             AutoScaleMode = System.Windows.Forms.AutoScaleMode.Font;
             ClientSize = new System.Drawing.Size(1091, 646);
-            Controls.Add(button1);
-            Controls.Add(button2);
+            Controls.Add(noprerotRotTexButton);
+            Controls.Add(fullscreenRotTexButton);
             Controls.Add(resolutionLabel);
             Controls.Add(displayLabel);
             Controls.Add(noprerotButton);
@@ -130,7 +130,7 @@ namespace DirectX
         private System.Windows.Forms.Button noprerotButton;
         private System.Windows.Forms.Label displayLabel;
         private System.Windows.Forms.Label resolutionLabel;
-        private System.Windows.Forms.Button button1;
-        private System.Windows.Forms.Button button2;
+        private System.Windows.Forms.Button noprerotRotTexButton;
+        private System.Windows.Forms.Button fullscreenRotTexButton;
     }
 }

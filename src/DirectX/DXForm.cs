@@ -686,7 +686,7 @@ float4 pixel( PS_IN input ) : SV_Target
         /// Full screen with the turned texture coordinates and rotate left false, so Nonprerotated
         /// is set.
         /// </summary>
-        private void button2_Click(object sender, EventArgs e)
+        private void fullscreenRotTexButton_Click(object sender, EventArgs e)
         {
             CreateDevice(true, false, true);
         }
@@ -695,7 +695,7 @@ float4 pixel( PS_IN input ) : SV_Target
         /// Full screen with the turned texture coordinates and rotate set, so the buffer keeps the
         /// screen's own orientation.
         /// </summary>
-        private void button1_Click(object sender, EventArgs e)
+        private void noprerotRotTexButton_Click(object sender, EventArgs e)
         {
             CreateDevice(true, true, true);
         }
